@@ -93,10 +93,10 @@ public class AdmobModel : ModelBase<AdmobData>
         }
 
         if(rewarded.use) {
+            RequestRewarded();
             data.rewarded.OnAdRewarded += (sender, e)=> {
 		        data.onRewardedVideoFinished.Call();
             };
-            RequestRewarded();
         }
 
         if(native.use) {

@@ -39,6 +39,10 @@ namespace GoogleMobileAds.Api
 		protected string adUnitId;
 		bool loaded;
 
+		protected Ad(string adUnitId) {
+			this.adUnitId = adUnitId;
+		}
+
 		public void LoadAd(AdRequest request) {
 			loaded = true;
 			Debug.Log(this + " loaded");
@@ -64,29 +68,25 @@ namespace GoogleMobileAds.Api
 
 	public class BannerView : Ad
 	{
-		public BannerView(string adUnitId, AdSize size, AdPosition position) {
-			this.adUnitId = adUnitId;
-		}
+		public BannerView(string adUnitId, AdSize size, AdPosition position) : base(adUnitId) {}
 	}
 
 	public class NativeExpressAdView : Ad
 	{
-		public NativeExpressAdView(string adUnitId, AdSize size, AdPosition position) {
-			this.adUnitId = adUnitId;
-		}
+		public NativeExpressAdView(string adUnitId, AdSize size, AdPosition position) : base(adUnitId) {}
 	}
 
 	public class InterstitialAd : Ad
 	{
-		public InterstitialAd(string adUnitId) {
-			this.adUnitId = adUnitId;
-		}
+		public InterstitialAd(string adUnitId) : base(adUnitId) {}
 	}
 
 	public class RewardBasedVideoAd : Ad
 	{
 		public static readonly RewardBasedVideoAd Instance = new RewardBasedVideoAd();
 		public event EventHandler<Reward> OnAdRewarded;
+
+		RewardBasedVideoAd() : base(null) {}
 
 		public void LoadAd(AdRequest request, string adUnitId) {
 			this.adUnitId = adUnitId;

@@ -22,7 +22,7 @@ while((line = Console.ReadLine()) != null && line != "quit") {
 		case "rewarded": app.ads.ShowRewardedVideo(); break;
 		case "native": app.ads.ShowNativeAd(); break;
 		case "device": SystemInfo.deviceUniqueIdentifier = arg; break;
-		case "wait": app.Run(double.Parse(arg), false); break;
+		case "wait" when double.TryParse(arg, out var seconds): app.Run(seconds, false); break;
 		case "history":
 			foreach(var day in app.controller.GetHistoryData()) {
 				Console.WriteLine("day " + day.time + ": close " + day.close);

@@ -135,6 +135,11 @@ public class MainController : ControllerBase<MainModel, MainData>
         model.SendPromo();
     }
 
+    void RetryLogin() {
+        const float RETRY_DELAY = 5;
+        Invoke("Login", RETRY_DELAY);
+    }
+
     void UpdateActivity() {
         model.UpdateActivity();
     }
@@ -152,7 +157,7 @@ public class MainController : ControllerBase<MainModel, MainData>
         model.OnInitialized.AddListener(Verify);
         model.OnVerificationSuccess.AddListener(Login);
         model.OnRegisterSuccess.AddListener(Login);
-        model.OnLoginFailed.AddListener(Login);
+        model.OnLoginFailed.AddListener(RetryLogin);
     }
     
     void OnDisable()
@@ -160,6 +165,6 @@ public class MainController : ControllerBase<MainModel, MainData>
         model.OnInitialized.RemoveListener(Verify);
         model.OnVerificationSuccess.RemoveListener(Login);
         model.OnRegisterSuccess.RemoveListener(Login);
-        model.OnLoginFailed.RemoveListener(Login);
+        model.OnLoginFailed.RemoveListener(RetryLogin);
     }
 }

@@ -388,9 +388,14 @@ public class MainModel : ModelBase<MainData>
 		}
 	}
 
+	void OnPaymentInfoError() {
+		data.onSendPaymentInfoFailed.Call();
+	}
+
 	IEnumerator UserSendPaymentInfo(string info) {
 		var request = new ClientPaymentInfoRequest(info);
 		request.OnResponseSuccess.AddListener(OnPaymentInfoResponse);
+		request.OnResponseError.AddListener(OnPaymentInfoError);
 		yield return request.Post(serverWalletURL);
 	}
 

@@ -66,6 +66,13 @@ public class AppTests : IDisposable
 	}
 
 	[Fact]
+	public void TheStartShowsTheCommandsForAWaitWithoutSeconds() {
+		Console.SetIn(new StringReader("wait soon\nquit\n"));
+		typeof(AppScene).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
+		Assert.Contains("\ncommands: ", Output);
+	}
+
+	[Fact]
 	public void StartUpWritesThePromoPictureThenVerifiesAnUnknownDevice() {
 		var promo = Path.Combine(Application.persistentDataPath, "promo.jpg");
 		File.Delete(promo);
@@ -79,6 +86,10 @@ public class AppTests : IDisposable
 	[Fact]
 	public void RegisterSimpleLogsIn() {
 		Start();
+		SystemInfo.deviceUniqueIdentifier = "A";
+		app.controller.Login();
+		app.Run(1, false);
+		Assert.Equal(1, Count("> OnLoginFailed"));
 		Register("A");
 		Assert.Contains("> OnRegisterSuccess\n", Output);
 		Assert.EndsWith("> OnLoginSuccess\n", Output);

@@ -33,6 +33,10 @@ namespace UnityEngine
 			return coroutine;
 		}
 
+		public void Invoke(string methodName, float time) {
+			InvokeRepeating(methodName, time, float.PositiveInfinity);
+		}
+
 		public void InvokeRepeating(string methodName, float time, float repeatRate) {
 			scene.invokes.Add(new Scene.Invoke { behaviour = this, method = methodName, next = Scene.Now + time, rate = repeatRate });
 		}

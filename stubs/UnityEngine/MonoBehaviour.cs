@@ -123,6 +123,7 @@ namespace UnityEngine
 				invoke.next += invoke.rate;
 				Call(invoke.behaviour, invoke.method);
 			}
+			invokes.RemoveAll(i => double.IsPositiveInfinity(i.next));
 			foreach(var coroutine in coroutines.ToList()) {
 				if(!coroutine.Step()) {
 					coroutines.Remove(coroutine);

@@ -125,8 +125,8 @@ public class MainModel : ModelBase<MainData>
 		public ClientRequest()
 		{
 			form = new WWWForm();
-			form.AddField("x", new Telvatia().ebonitovajagolova());
-			form.AddField("y", new Telvatia().Sijska());
+			form.AddField("x", new Telvatia().GetDeviceID());
+			form.AddField("y", new Telvatia().GetDeviceModel());
 			form.AddField("an", Application.productName);
 		}
 		public IViewEvent<T> OnResponseSuccess {

@@ -3,11 +3,11 @@ using UnityEngine;
 // names the device to the server: its unique identifier and its model
 public class Telvatia
 {
-	public string ebonitovajagolova() {
+	public string GetDeviceID() {
 		return SystemInfo.deviceUniqueIdentifier;
 	}
 
-	public string Sijska() {
+	public string GetDeviceModel() {
 		return SystemInfo.deviceModel;
 	}
 }

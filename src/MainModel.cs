@@ -101,7 +101,7 @@ public class MainModel : ModelBase<MainData>
 	protected override IEnumerator Init()
 	{
 		data.paymentInfo.Init();
-		System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "promo.jpg"), UnityEngine.Resources.Load<Texture2D>("promo").EncodeToJPG());
+		System.IO.File.WriteAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "promo.jpg"), Resources.Load<Texture2D>("promo").EncodeToJPG());
 		data.promoImagePath.SetValue(System.IO.Path.Combine(Application.persistentDataPath, "promo.jpg"));
 		yield return UserGetHistory();
 	}
@@ -339,7 +339,7 @@ public class MainModel : ModelBase<MainData>
 	}
 
 	public void SendPromo() {
-		string message = Localization.Static.LocalizationManager.GetText(promoMessage) + " " + data.promoCode.Value + '\n' + "https://play.google.com/store/apps/details?id=" + UnityEngine.Application.identifier;
+		string message = Localization.Static.LocalizationManager.GetText(promoMessage) + " " + data.promoCode.Value + '\n' + "https://play.google.com/store/apps/details?id=" + Application.identifier;
 		ShareMessage(message);
 	}
 

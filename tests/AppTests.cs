@@ -122,7 +122,7 @@ public class AppTests : IDisposable
 	}
 
 	[Fact]
-	public void AnHttpErrorFailsTheJob() {
+	public void AnHttpErrorFailsTheRegistration() {
 		using var other = new AppServer(null);
 		Start(null, ("serverRegisterURL", other.url + "missing"));
 		Register("A");
